@@ -1,0 +1,28 @@
+// Stand-in for the camera package (Cinemachine): plain holders of the values the game sets, written from how it calls them.
+using UnityEngine;
+
+namespace Cinemachine
+{
+    public struct LensSettings
+    {
+        public float FarClipPlane;
+        public float Dutch;
+    }
+
+    public class CinemachineVirtualCamera : MonoBehaviour
+    {
+        public int Priority = 10;
+        public LensSettings m_Lens = new LensSettings { FarClipPlane = 1000f };
+    }
+
+    public class CinemachineImpulseSource : MonoBehaviour
+    {
+        // Stand-in only: how many impulses were generated.
+        public int ImpulseCount;
+
+        public void GenerateImpulse()
+        {
+            ImpulseCount++;
+        }
+    }
+}
