@@ -491,6 +491,7 @@ public class Player : MonoBehaviour
 		}
 
 		_runningAnimSpeedMultiplier += 0.1f;
+		_animationHandler.IncRunningAnimationSpeed(_runningAnimSpeedMultiplier);
 	}
 
 	public void OnLeftFootDown()

@@ -59,12 +59,16 @@ namespace Attract
         {
             SocialHandler.OnLeaderBoardAvailable += OnLeaderBoardAvailable;
             SoftPurchaseHandler.OnCurrencyIncreased += OnCurrencyIncreased;
+            AdHandler.OnRewardAdReady += OnRewardAdReady;
+            AdHandler.OnRewardWatched += OnRewardWatched;
         }
 
         private void OnDisable()
         {
             SocialHandler.OnLeaderBoardAvailable -= OnLeaderBoardAvailable;
             SoftPurchaseHandler.OnCurrencyIncreased -= OnCurrencyIncreased;
+            AdHandler.OnRewardAdReady -= OnRewardAdReady;
+            AdHandler.OnRewardWatched -= OnRewardWatched;
         }
 
         private void OnRewardAdReady()

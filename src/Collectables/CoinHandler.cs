@@ -223,7 +223,7 @@ namespace Collectables
 
         public void RemoveCoinsFromSegment(Transform segment)
         {
-            var activeCoins = segment.GetChild(0).GetComponentsInChildren<Coin>();
+            var activeCoins = segment.GetComponentsInChildren<Coin>();
             int num = activeCoins.Length;
             for (int i = 0; i != num; i++)
             {

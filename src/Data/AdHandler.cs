@@ -120,7 +120,8 @@ namespace Data
 
 		public void OnUnityAdsReady(string placementId)
 		{
-
+			if (placementId == _rewardAdPlacement && OnRewardAdReady != null)
+				OnRewardAdReady();
 		}
 
 		public void OnUnityAdsDidFinish(string placementId, ShowResult showResult)
