@@ -28,12 +28,14 @@ public class PauseHandler : MonoBehaviour
 
     public void OnPausePressed()
     {
-        // Stays paused through the countdown, so a second press cannot park the player twice.
-        if (_isPaused) return;
+        // Only a run in progress pauses, and it stays paused through the countdown, so the player
+        // is never parked twice.
+        var player = GameController.Instance.Player;
+        if (_isPaused || !player.IsAlive || player.CurrentState == Player.State.Waiting) return;
         _isPaused = true;
 
         Time.timeScale = 0f;
-        GameController.Instance.Player.Paused();
+        player.Paused();
         GameController.Instance.CameraHandler.Paused();
         _canvas.enabled = true;
     }
@@ -66,10 +68,6 @@ public class PauseHandler : MonoBehaviour
         if (!pauseStatus) return;
         DataManager.Data.OnAppLostFocus();
 
-        var gc = GameController.Instance;
-        if (gc != null && gc.Player.IsAlive && gc.Player.CurrentState != Player.State.Waiting)
-        {
-            OnPausePressed();
-        }
+        if (GameController.Instance != null) OnPausePressed();
     }
 }
