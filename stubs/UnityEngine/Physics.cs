@@ -17,7 +17,11 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get => transform.rotation;
-            set => transform.rotation = value;
+            // An inactive body is out of the simulation: it takes its pose from the Transform when it comes back.
+            set
+            {
+                if (gameObject.activeInHierarchy) transform.rotation = value;
+            }
         }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -100,6 +104,7 @@ namespace UnityEngine
 
         static void SendEnter(Collider self, Collider other)
         {
+            if (!self.gameObject.activeInHierarchy) return;
             foreach (var c in self.gameObject._components.ToArray())
                 if (c is MonoBehaviour mb && mb._awake && !mb._destroyed) EngineLoop.Send(mb, "OnTriggerEnter", other);
         }
