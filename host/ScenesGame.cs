@@ -121,7 +121,11 @@ public static partial class Scenes
         hud.Distance = Text("Distance", h, "0");
         hud.Event = Text("Event", h, "");
         hud.Letters = new UnityEngine.UI.Image[6];
-        for (int i = 0; i < 6; i++) hud.Letters[i] = Image("HudLetter" + (CoinHandler.LetterTypes)i, h);
+        for (int i = 0; i < 6; i++)
+        {
+            hud.Letters[i] = Image("HudLetter" + (CoinHandler.LetterTypes)i, h);
+            hud.Letters[i].enabled = false;
+        }
         Button("Pause", h, pause.OnPausePressed);
 
         var overCanvas = Canvas("GameOverHandler");
