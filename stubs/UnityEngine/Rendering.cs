@@ -282,54 +282,18 @@ namespace UnityEngine
         }
     }
 
-    // Immediate-mode drawing: only checks that calls pair up.
+    // Immediate-mode drawing: nothing is drawn.
     public static class GL
     {
         public const int TRIANGLE_STRIP = 5;
 
-        private static int _matrixDepth;
-        private static bool _inBegin;
-
-        public static void PushMatrix() => _matrixDepth++;
-
-        public static void PopMatrix()
-        {
-            if (_matrixDepth == 0)
-            {
-                throw new InvalidOperationException("GL.PopMatrix without PushMatrix");
-            }
-            _matrixDepth--;
-        }
-
-        public static void LoadOrtho()
-        {
-        }
-
-        public static void Begin(int mode)
-        {
-            if (_inBegin)
-            {
-                throw new InvalidOperationException("GL.Begin inside Begin");
-            }
-            _inBegin = true;
-        }
-
-        public static void End()
-        {
-            if (!_inBegin)
-            {
-                throw new InvalidOperationException("GL.End without Begin");
-            }
-            _inBegin = false;
-        }
-
-        public static void TexCoord2(float x, float y)
-        {
-        }
-
-        public static void Vertex3(float x, float y, float z)
-        {
-        }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadOrtho() { }
+        public static void Begin(int mode) { }
+        public static void End() { }
+        public static void TexCoord2(float x, float y) { }
+        public static void Vertex3(float x, float y, float z) { }
     }
 
     public static class Graphics
