@@ -17,12 +17,9 @@ namespace Cinemachine
 
     public class CinemachineImpulseSource : MonoBehaviour
     {
-        // Stand-in only: how many impulses were generated.
-        public int ImpulseCount;
-
+        // The camera shake is renderer work: nothing to do here.
         public void GenerateImpulse()
         {
-            ImpulseCount++;
         }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool _activeSelf = true;
         internal bool _dontDestroyOnLoad;
         public int layer;
-        public string tag = "Untagged";
 
         public Transform transform { get; }
         public GameObject gameObject => this;
@@ -127,7 +126,6 @@ namespace UnityEngine
 
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject.transform;
-        public string tag => _gameObject.tag;
 
         public override string name
         {
@@ -167,10 +165,6 @@ namespace UnityEngine
         internal bool _awake, _inAwake, _enabledSent, _started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
-
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }

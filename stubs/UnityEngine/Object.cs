@@ -20,8 +20,6 @@ namespace UnityEngine
             set => _name = value;
         }
 
-        public int GetInstanceID() => _id;
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = a is null || a._destroyed;

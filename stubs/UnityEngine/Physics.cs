@@ -11,8 +11,6 @@ namespace UnityEngine
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public bool isKinematic;
-        public bool useGravity = true;
-        public float mass = 1f;
 
         public Quaternion rotation
         {
@@ -26,10 +24,8 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            if (mode == ForceMode.Impulse) velocity += force / mass;
-            else if (mode == ForceMode.VelocityChange) velocity += force;
-            else if (mode == ForceMode.Acceleration) velocity += force * Time.deltaTime;
-            else velocity += force * Time.deltaTime / mass;
+            // A body of unit mass: an impulse or velocity change applies at once, a force over this frame.
+            velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force : force * Time.deltaTime;
         }
     }
 
@@ -64,7 +60,7 @@ namespace UnityEngine
                 if (c._destroyed || !c.gameObject.activeInHierarchy) continue;
                 if (c is Rigidbody rb && !rb.isKinematic)
                 {
-                    if (rb.useGravity) rb.velocity += gravity * dt;
+                    rb.velocity += gravity * dt;
                     var p = rb.transform.position + rb.velocity * dt;
                     if (p.y < 0f)
                     {

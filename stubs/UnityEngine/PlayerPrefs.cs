@@ -67,12 +67,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value ?? "");
 
-        public static void DeleteAll()
-        {
-            _values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             StringBuilder sb = new StringBuilder();

@@ -178,50 +178,16 @@ namespace UnityEngine
 
         public bool isPlaying { get; private set; }
 
-        // Stand-in only: how many times Play reached this system, and how many particles were emitted.
-        public int PlayCount;
-        public int EmittedCount;
-
         public void Play(bool withChildren = true)
         {
-            foreach (ParticleSystem p in Systems(withChildren))
-            {
-                p.isPlaying = true;
-                p.PlayCount++;
-            }
-        }
-
-        public void Stop(bool withChildren = true)
-        {
-            foreach (ParticleSystem p in Systems(withChildren))
-            {
-                p.isPlaying = false;
-            }
-        }
-
-        private IEnumerable<ParticleSystem> Systems(bool withChildren)
-        {
-            yield return this;
+            isPlaying = true;
             if (withChildren)
-            {
-                foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true))
-                {
-                    if (!ReferenceEquals(p, this))
-                    {
-                        yield return p;
-                    }
-                }
-            }
+                foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = true;
         }
 
+        // Nothing is drawn.
         public void Emit(EmitParams emitParams, int count)
         {
-            EmittedCount += count;
-        }
-
-        public void Emit(int count)
-        {
-            EmittedCount += count;
         }
     }
 

@@ -69,13 +69,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => _children[index];
 
-        public Transform Find(string n)
-        {
-            foreach (var c in _children)
-                if (c.name == n) return c;
-            return null;
-        }
-
         public void Rotate(float x, float y, float z) => _localRotation = _localRotation * Quaternion.Euler(x, y, z);
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -107,6 +100,5 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition;
-        public Vector2 sizeDelta;
     }
 }
