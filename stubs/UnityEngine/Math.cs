@@ -19,16 +19,8 @@ namespace UnityEngine
 
         public float magnitude => MathF.Sqrt(x * x + y * y);
 
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            Vector2 d = target - current;
-            float dist = d.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f)
-            {
-                return target;
-            }
-            return current + d / dist * maxDistanceDelta;
-        }
+        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta) =>
+            Vector3.MoveTowards(current, target, maxDistanceDelta);
 
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
 
