@@ -142,6 +142,10 @@ public static class Host
             if (text != null && Shown(text)) output.WriteLine(go.name + ": " + text.text);
             var button = go.GetComponent<Button>();
             if (button != null && Shown(button)) output.WriteLine("[" + go.name + "]" + (button.interactable ? "" : " (disabled)"));
+            var image = go.GetComponent<Image>();
+            if (image != null && Shown(image) && image.color.a > 0f) output.WriteLine("<" + go.name + ">");
+            var toggle = go.GetComponent<UnityEngine.UI.Toggle>();
+            if (toggle != null && Shown(toggle)) output.WriteLine("[" + go.name + "] " + (toggle.isOn ? "on" : "off"));
         }
     }
 
