@@ -187,10 +187,11 @@ public class GameController : MonoBehaviour
         masterMixer.SetFloat("MusicVolume", linearToDecibel(savedMusicVolume));
         masterMixer.SetFloat("SFXVolume", linearToDecibel(DataManager.Data.SFXVolume));
         masterMixer.SetFloat("VOVolume", linearToDecibel(DataManager.Data.VOVolume));
-        // Music starts silent and fades up to the saved level over 7 seconds.
+        // Music starts silent and fades up to full over 7 seconds; the mixer group holds the saved
+        // level.
         Music.volume = 0;
         Music.Play();
-        Music.DOFade(savedMusicVolume, 7.0f);
+        Music.DOFade(1.0f, 7.0f);
 
         CoverAll.Instance.FadeDown(0.3f, 0.5f, gameStarted);
 

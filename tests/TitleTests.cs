@@ -86,7 +86,8 @@ public class TitleTests : JobTest
         var music = Find<TitleScreen>().Music;
         Assert.InRange(music.volume, 0.05f, 0.2f);
         Run("wait 7");
-        Assert.Equal(0.7f, music.volume, 3);
+        Assert.Equal(1f, music.volume, 3);
+        Assert.Equal(Db(0.7f), Mixer("MusicVolume"), 3);
         var zombies = Find<AttractZombieHandler>().Zombies;
         Assert.All(zombies, z => Assert.Equal(10, z.GetComponent<Animator>().GetInteger("Action")));
         Assert.Equal(new[] { 0f, 1f, 0f }, zombies.Select(z => z.GetComponent<Animator>().speed));
@@ -105,6 +106,8 @@ public class TitleTests : JobTest
         Assert.Equal(Player.State.Running, Player.CurrentState);
         Assert.False(Utils.CoverAll.Instance.GetComponent<Canvas>().enabled);
         Assert.Contains("[Pause]", Screen());
+        Run("wait 7");
+        Assert.Equal(1f, GameController.Instance.Music.volume, 3);
     }
 
     [Fact]

@@ -35,14 +35,14 @@ namespace Attract
         {
             Coins.text = DataManager.Data.TotalCoins.ToString();
             var v = DataManager.Data.MusicVolume;
-            // The music group is set at full level while the source itself fades from 0 up to the
-            // saved volume over 7 s.
+            // The music group is set to the saved volume while the source itself fades from 0 up to
+            // full over 7 s, so the volume is applied once.
             masterMixer.SetFloat("MusicVolume", linearToDecibel(v));
             masterMixer.SetFloat("SFXVolume", linearToDecibel(DataManager.Data.SFXVolume));
             masterMixer.SetFloat("VOVolume", linearToDecibel(DataManager.Data.VOVolume));
             Music.volume = 0f;
             Music.Play();
-            Music.DOFade(v, 7f);
+            Music.DOFade(1f, 7f);
             // Sets the button for the current state; OnLeaderBoardAvailable shows it if the boards
             // finish loading later.
             _leaderboardAvailable = SocialHandler.Instance.AreLeaderBoardsLoaded;
