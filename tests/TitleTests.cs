@@ -4,6 +4,7 @@ using System.Linq;
 using Attract;
 using Data;
 using GooglePlayGames;
+using SocialData;
 using UnityEngine;
 using UnityEngine.PlayerLoop;
 using Xunit;
@@ -127,9 +128,11 @@ public class TitleTests : JobTest
         Assert.Contains("float\tMusicVolume\t0.6\n", Prefs);
         Assert.Contains("float\tSFXVolume\t0.8\n", Prefs);
         Assert.Contains("int\tAreGraphicsHigh\t0\n", Prefs);
-        Run("click Settings", "click MusicUp", "click SFXUp", "click Close");
+        Run("click Settings", "click MusicUp", "click SFXUp", "toggle HighGraphics", "click Close");
         Assert.Equal(Db(0.6f), Mixer("MusicVolume"), 3);
         Assert.Equal(Db(0.8f), Mixer("SFXVolume"), 3);
+        Assert.Equal(100f, camera.Camera.farClipPlane);
+        Assert.False(camera.Prisim.enabled);
     }
 
     [Fact]
@@ -142,6 +145,10 @@ public class TitleTests : JobTest
         Assert.Contains("Coins: 60", screen);
         Assert.Contains("[WatchAd] (disabled)", screen);
         Assert.Contains("int\tTotalCoins\t60\n", Prefs);
+        // Pressed while the next ad loads, the ad service reports an error.
+        Find<TitleScreen>().OnWatchAdPressed();
+        Run("wait 0.1");
+        Assert.Contains("Coins: 60", Screen());
         Run("wait 1");
         Assert.Contains("[WatchAd]", Screen().Split('\n'));
     }
@@ -149,7 +156,18 @@ public class TitleTests : JobTest
     [Fact]
     public void TheScoreAtGameOverReachesTheBoardThatTheTitleButtonShows()
     {
-        Play();
+        int signedIn = 0;
+        SocialHandler.UserAuthenticated count = () => signedIn++;
+        SocialHandler.OnUserAuthenticated += count;
+        try
+        {
+            Play();
+        }
+        finally
+        {
+            SocialHandler.OnUserAuthenticated -= count;
+        }
+        Assert.Equal(1, signedIn);
         Until(GameOverShown);
         long score = long.Parse(GameController.Instance.HUD.Score.text);
         Assert.Equal(score, Assert.Single(PlayGamesPlatform.Instance.ReportedScores).Value);

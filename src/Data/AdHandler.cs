@@ -132,7 +132,8 @@ namespace Data
 
 		public void OnUnityAdsDidError(string message)
 		{
-			// The result is not updated on error, so the previous value is checked again.
+			// An error counts as a failed ad, so an earlier Finished result grants no second reward.
+			_result = ShowResult.Failed;
 			_callbackCalled = true;
 		}
 

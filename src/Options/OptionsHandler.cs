@@ -7,8 +7,8 @@ using UnityEngine.UI;
 namespace Options
 {
     /// <summary>
-    /// Volume steppers change the mixer live. Apply saves those values, and Close puts the mixer
-    /// back to the saved values.
+    /// Volume steppers and the graphics toggle change the mixer and cameras live. Apply saves
+    /// those values, and Close puts the mixer and graphics back to the saved values.
     /// </summary>
     public class OptionsHandler : MonoBehaviour
     {
@@ -59,7 +59,8 @@ namespace Options
         }
 
         /// <summary>
-        /// Needed because each VolumeHandler step already wrote to the mixer.
+        /// Needed because each VolumeHandler step already wrote to the mixer, and each toggle was
+        /// already broadcast.
         /// </summary>
         public void OnClosePressed()
         {
@@ -68,6 +69,7 @@ namespace Options
             masterMixer.SetFloat("SFXVolume", linearToDecibel(Data.DataManager.Data.SFXVolume));
             masterMixer.SetFloat("VOVolume",linearToDecibel(Data.DataManager.Data.VOVolume));
             _areGraphicsHigh = Data.DataManager.Data.AreGraphicsHigh;
+            OnGraphicsQualityChanged?.Invoke(_areGraphicsHigh);
             OptionsWindow.DOAnchorPos(_windowHiddenPos, .5f).SetEase(Ease.OutExpo).OnComplete(() =>
             {
                 _canvas.enabled = false;

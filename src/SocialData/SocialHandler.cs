@@ -55,7 +55,8 @@ namespace SocialData
             {
                 _userName = PlayGamesPlatform.Instance.localUser.userName;
                 _userID = PlayGamesPlatform.Instance.localUser.id;
-                
+                OnUserAuthenticated?.Invoke();
+
                 _leaderboard = PlayGamesPlatform.Instance.CreateLeaderboard();
                 _leaderboard.id = _leaderboardID;
                 _leaderboard.LoadScores(leaderBoardLoaded);
