@@ -1,4 +1,5 @@
 // Console host standing in for the engine's scenes and player: the title and loading scenes, and what every scene holds.
+using System.Linq;
 using Attract;
 using Data;
 using Options;
@@ -100,7 +101,8 @@ public static partial class Scenes
         var v = go.AddComponent<VolumeHandler>();
         v.masterMixer = Mixer;
         v.CurrentVolumeType = type;
-        v.FilledSlots = Images(name + "Slot", go.transform, 10);
+        // Wired right to left, as VolumeHandler reverses them: slot 0 is the last.
+        v.FilledSlots = Enumerable.Reverse(Images(name + "Slot", go.transform, 10)).ToArray();
         Button(name + "Up", go.transform, v.OnVolumeIncreased);
         Button(name + "Down", go.transform, v.OnVolumeDecreased);
         return v;

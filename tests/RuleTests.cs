@@ -43,7 +43,7 @@ public class RuleTests : GameTest
         void Check()
         {
             Assert.Equal(tenths / 10f, music.Volume);
-            for (int i = 0; i < 10; i++) Assert.Equal(i < tenths, music.FilledSlots[i].enabled);
+            for (int i = 0; i < 10; i++) Assert.Equal(i < tenths, music.FilledSlots[9 - i].enabled);
             Assert.True(Scenes.Mixer.GetFloat("MusicVolume", out float db));
             Assert.Equal(tenths == 0 ? -144f : 20f * MathF.Log10(tenths / 10f), db, 3);
         }

@@ -98,8 +98,9 @@ namespace Options
             int i = -1;
             while (++i < 10)
             {
-                // For example, volume 0.3 gives _volume 3 and shows slots 0, 1 and 2.
-                FilledSlots[i].enabled = i < _volume;
+                // For example, volume 0.3 gives _volume 3 and shows the reversed slots 0, 1 and 2
+                // (FilledSlots 9, 8 and 7).
+                _filledSlots[i].enabled = i < _volume;
             }
 
             if (CurrentVolumeType == VolumeType.Music)
