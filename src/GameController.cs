@@ -240,8 +240,9 @@ public class GameController : MonoBehaviour
     /// </summary>
     private void gameStarted()
     {
-        // On first play zombies are held back here and started at distance 22 instead.
-        if (!DataManager.Data.IsFirstPlay) ZombieHandler.Init();
+        // On first play zombies are held back here and started at distance 22 instead, or here
+        // again on a continue past it.
+        if (!DataManager.Data.IsFirstPlay || _distance >= 22) ZombieHandler.Init();
         CoinHandler.GameStarted();
         Player.GameStarted();
 

@@ -93,8 +93,6 @@ public class PlayerAnimationHandler : MonoBehaviour
 	private void clearPlayerJumping()
 	{
 		Owner.IsJumping = false;
-
-		Owner.FallenAfterBeingEatenSFX.Play();
 	}
 
 	/// <summary>

@@ -62,6 +62,20 @@ public class GameOverTests : JobTest
     }
 
     [Fact]
+    public void OnAFirstPlayAContinuePastTheEarlyStartBringsTheZombiesBack()
+    {
+        SaveReturningPlayer(100);
+        PlayerPrefs.SetInt("IsFirstPlay", 1);
+        var gc = Play();
+        while (int.Parse(gc.HUD.Distance.text) < 22) gc.IncDistance();
+        Until(GameOverShown);
+        Run("click Continue");
+        Until(() => Player.CurrentState == Player.State.Running);
+        Assert.Null(Find<Baddies.ZombieSkinnedMesh>());
+        Until(() => Find<Baddies.ZombieSkinnedMesh>() != null, 5f);
+    }
+
+    [Fact]
     public void PauseStopsTheRunResumeCountsDownQuitLeavesAndLosingFocusPausesAndSaves()
     {
         Play();

@@ -59,6 +59,8 @@ public class RunTests : JobTest
         Assert.False(p.IsSliding);
         Assert.True(p.transform.position.y > 0.3f);
         Run("wait 1.5");
+        Assert.False(p.IsJumping);
+        Assert.False(p.FallenAfterBeingEatenSFX.isPlaying);
         Until(() => Z("Easy3") < 4.7f);
         Run("swipe left", "wait 0.3");
         Assert.Equal(1, p.CurrentLane);
@@ -109,8 +111,24 @@ public class RunTests : JobTest
         Until(() => !zombie.IsAlive, 2f);
         Assert.True(Player.IsAlive);
         int score = Number(gc.HUD.Score.text);
-        Until(() => Screen().Contains(": +500"), 2f);
+        // Flying off, it meets an obstacle's collider: still one kill.
+        zombie.Stunned();
+        Until(() => !zombie.gameObject.activeSelf, 2f);
+        Assert.Contains(": +500", Screen());
         Assert.InRange(Number(gc.HUD.Score.text), score + 500, score + 520);
+    }
+
+    [Fact]
+    public void AZombieStunnedInTheMiddleOfALaneChangeStaysHarmless()
+    {
+        SaveReturningPlayer();
+        Play();
+        ZombieSkinnedMesh zombie = null;
+        Until(() => (zombie = Find<ZombieSkinnedMesh>()) != null);
+        zombie.ChangeLanes(zombie.transform.position.x > 0f);
+        zombie.Stunned();
+        Run("wait 0.5");
+        Assert.False(zombie.GetComponent<Collider>().enabled);
     }
 
     [Fact]

@@ -171,17 +171,18 @@ namespace Baddies
         }
 
         /// <summary>
-        /// If it is already dying, the kill is reported at once and the stun animation is skipped.
+        /// If it is already dying, the stun is skipped; Mainloop reports the kill when its timer ends.
+        /// A lane change in progress stops, so it cannot turn the hit area back on.
         /// </summary>
         public void Stunned()
         {
             if (_isDying) {
-                Owner.ZombieKilled(transform.position);
                 return;
             }
             _animator.SetInteger(_hash_Action, 3);
             IsAlive = false;
             _hitArea.enabled = false;
+            _moveHorizontallyFlag = false;
             RunSpeed = GameController.Instance.Speed;
             // Clamped so a negative world speed cannot send a stunned enemy forward.
             if (RunSpeed < 0f) RunSpeed = 0f;
