@@ -65,6 +65,7 @@ public class FMAA : MonoBehaviour {
         Camera cam = GetComponent<Camera> ();
 
         for (int i = 0; i < prevRT.Length; i++) if (force || prevRT[i] == null || (cam.pixelWidth != prevRT[i].width) || (cam.pixelHeight != prevRT[i].height)) {
+            if (prevRT[i] != null) prevRT[i].Release ();
             prevRT[i] = new RenderTexture (cam.pixelWidth, cam.pixelHeight, 0, renderTextureFormat);
         }
     }

@@ -147,6 +147,7 @@ namespace Obstacles
 				jumbleObstacles(_currentSegments);
 			}
 			#endregion SEGMENT_INIT_ORDER
+			_numberOfSegments = _currentSegments.Count;
 
 			// Layout example with a gap of 30: empty tiles at z 5 and 35, obstacle tiles at 65 and
 			// 95.

@@ -227,6 +227,11 @@ namespace UnityEngine
         public RenderBuffer colorBuffer => new RenderBuffer();
         public RenderBuffer depthBuffer => new RenderBuffer();
 
+        // Frees the texture's GPU copy; nothing is drawn here, so there is none to free.
+        public void Release()
+        {
+        }
+
         // Reuses a released texture of the same size and format, else makes one.
         public static RenderTexture GetTemporary(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {
