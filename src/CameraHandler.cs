@@ -23,6 +23,8 @@ public class CameraHandler : MonoBehaviour
     public CameraFilterPack_Drawing_Manga_FlashWhite MangaFlash;     // The flash effect object on death
     public CameraFilterPack_Blur_Movie Blur;    // The blur object on death
 
+    private Tween _dutchTween;    // The running tween of the dutch angle back to 0
+
     /// <summary>
     /// Initialises variables
     /// </summary>
@@ -112,6 +114,7 @@ public class CameraHandler : MonoBehaviour
         vcam_sliding.Priority = 0;
         vcam_sliding_under.Priority = 0;
         vcam_killed.Priority = 0;
+        _dutchTween?.Kill();
         vcam_sliding.m_Lens.Dutch = 0f;
 
         // Sets the secondary LUT to 0 -> the lerp between black and white to normal colours to 0
@@ -174,7 +177,7 @@ public class CameraHandler : MonoBehaviour
             vcam_sliding.m_Lens.Dutch = value;
 
             // Applies a completely unnecessary DG.Tween because it looks nice :))))))
-            DOVirtual.Float(value, 0f, 1.5f, setDutch);
+            _dutchTween = DOVirtual.Float(value, 0f, 1.5f, setDutch);
         }
     }
 
@@ -194,6 +197,7 @@ public class CameraHandler : MonoBehaviour
     {
         vcam_default.Priority = 10;
         vcam_sliding.Priority = 0;
+        _dutchTween?.Kill();
         vcam_sliding.m_Lens.Dutch = 0f;
         vcam_sliding_under.Priority = 0;
     }

@@ -29,10 +29,10 @@ public class FPSCounter : MonoBehaviour {
 
 	void Update()
 	{
-		timeleft -= Time.deltaTime;
-		// Time.timeScale/deltaTime per frame; averaged over the interval, e.g. 6 frames at 1/60 s
-		// show 60 FPS.
-		accum += Time.timeScale/Time.deltaTime;
+		timeleft -= Time.unscaledDeltaTime;
+		// 1/unscaledDeltaTime per frame, so a paused game (time scale 0) still counts; averaged
+		// over the interval, e.g. 6 frames at 1/60 s show 60 FPS.
+		accum += 1f/Time.unscaledDeltaTime;
 		++frames;
 		
 		// Interval ended - update GUI text and start new interval

@@ -34,6 +34,7 @@ namespace DG.Tweening
         private float _delay;
         private float _elapsed;
         private bool _started;
+        private bool _killed;
         internal bool Independent = DOTween.defaultTimeScaleIndependent;
 
         internal Tween(UnityEngine.Object target, float duration, Action begin, Action<float> apply, TweenCallback done = null)
@@ -78,10 +79,16 @@ namespace DG.Tweening
             return this;
         }
 
+        // Stops the tween where it is, without OnComplete.
+        public void Kill()
+        {
+            _killed = true;
+        }
+
         // Returns true once the tween is finished (or its target is gone).
         internal bool Tick(float dt)
         {
-            if (_hasTarget && _target == null)
+            if (_killed || (_hasTarget && _target == null))
             {
                 return true;
             }
