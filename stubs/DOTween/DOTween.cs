@@ -85,7 +85,7 @@ namespace DG.Tweening
             _killed = true;
         }
 
-        // Returns true once the tween is finished (or its target is gone).
+        // Returns true once the tween is finished (or killed, or its target is gone).
         internal bool Tick(float dt)
         {
             if (_killed || (_hasTarget && _target == null))
