@@ -77,9 +77,9 @@ public class GameController : MonoBehaviour
 
     public static event DifficultyChanged OnDifficultyChanged;
 
-    //track swipe timing, if player kills zombies quickly one after another show combo score.
-    private float timeSwipeStarted;
-    private float minSwipeDuration = 4f;
+    //track kill timing, if player kills zombies quickly one after another show combo score.
+    private float timeOfLastKill;
+    private float comboWindow = 4f;
     private int _combo;
 
     [HideInInspector] public Player Player;
@@ -319,7 +319,7 @@ public class GameController : MonoBehaviour
         var scorePoints = 500;
         // Kills less than 4 seconds apart chain: 1000, 1500, then 2000 for every later one. A
         // slower kill scores 500 and resets the chain.
-        if (Time.time - timeSwipeStarted < minSwipeDuration)
+        if (Time.time - timeOfLastKill < comboWindow)
         {
             _combo++;
             if (_combo == 1)
@@ -340,7 +340,7 @@ public class GameController : MonoBehaviour
             _combo = 0;
         }
 
-        timeSwipeStarted = Time.time;
+        timeOfLastKill = Time.time;
         PointsPlotter.RequestPoints(scorePoints, pos);
         IncScore(scorePoints);
     }

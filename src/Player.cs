@@ -76,7 +76,7 @@ public class Player : MonoBehaviour
 		}
 	}
 
-   	private bool	_isSlding;
+   	private bool	_isSliding;
 	/// <summary>
 	/// Any assignment, true or false, restores the running collider and reports the slide as
 	/// stopped, so only slide() should start a slide.
@@ -85,11 +85,11 @@ public class Player : MonoBehaviour
 	{
 		get
 		{
-			return _isSlding;
+			return _isSliding;
 		}
 		set
 		{
-			_isSlding = value;
+			_isSliding = value;
 			RunningCollider.enabled = true;
 			SlidingCollider.enabled = false;
 
@@ -98,7 +98,7 @@ public class Player : MonoBehaviour
 	}
 
 	private float	_shouldJumpHelperCnt;
-	private float	_shouldSliderHelperCnt;
+	private float	_shouldSlideHelperCnt;
 
 	const float	RUNNING_ANIM_SPEED_MULTIPLIER = 1.2f;
 	private float	_runningAnimSpeedMultiplier = RUNNING_ANIM_SPEED_MULTIPLIER;
@@ -153,7 +153,7 @@ public class Player : MonoBehaviour
 		}
 
 		// Resets the per-run animation speed, which BaseSpeedIncreased raises by 0.1 each step.
-		_runningAnimSpeedMultiplier = 1.2f;
+		_runningAnimSpeedMultiplier = RUNNING_ANIM_SPEED_MULTIPLIER;
 
 		_animationHandler.PreInit();
 
@@ -173,9 +173,9 @@ public class Player : MonoBehaviour
       	_targetMovePos			= LanePositions[CurrentLane];
 
 		_isJumping = false;
-		_isSlding = false;
+		_isSliding = false;
 		_shouldJumpHelperCnt = 0;
-		_shouldSliderHelperCnt = 0;
+		_shouldSlideHelperCnt = 0;
 
 		Hank.localEulerAngles = Vector3.zero;
 
@@ -312,7 +312,7 @@ public class Player : MonoBehaviour
 	/// </summary>
 	public void ShouldTriggerJumpHit()
 	{
-		if(!_isJumping && !_isSlding)
+		if(!_isJumping && !_isSliding)
 		{
 			_shouldJumpHelperCnt = 0.3f;
 		}
@@ -320,9 +320,9 @@ public class Player : MonoBehaviour
 
 	public void ShouldTriggerSlideHit()
 	{
-		if(!_isJumping && !_isSlding)
+		if(!_isJumping && !_isSliding)
 		{
-			_shouldSliderHelperCnt = 0.3f;
+			_shouldSlideHelperCnt = 0.3f;
 		}
 	}
 
@@ -373,11 +373,11 @@ public class Player : MonoBehaviour
 			return;
 		}
 
-		_shouldSliderHelperCnt -= dt;
-		if(_shouldSliderHelperCnt > 0 && swipeDirection != SwipeHandler.SwipeDirection.Down
+		_shouldSlideHelperCnt -= dt;
+		if(_shouldSlideHelperCnt > 0 && swipeDirection != SwipeHandler.SwipeDirection.Down
 		   && swipeDirection != SwipeHandler.SwipeDirection.None)
 		{
-			_shouldSliderHelperCnt = 0;
+			_shouldSlideHelperCnt = 0;
 			_canTestForNextInput = false;
 			NextMove = QueuedMovement.None;
 			slide();
@@ -405,7 +405,7 @@ public class Player : MonoBehaviour
 		
 		_dustParticleDelay -= Time.deltaTime;
 
-		if(!_isJumping && !_isSlding)
+		if(!_isJumping && !_isSliding)
 		{
 			jumpedOrSlid = testForJumpOrSlide(swipeDirection);
 			// Counters are set to 12 per footstep, so each step leaves about 11 extra dust puffs
@@ -458,7 +458,7 @@ public class Player : MonoBehaviour
 					}
 				}
 
-				if(!_isJumping && !_isSlding)
+				if(!_isJumping && !_isSliding)
 				{
 					if(NextMove == QueuedMovement.Up)
 					{
@@ -754,7 +754,7 @@ public class Player : MonoBehaviour
    	
    	private void slide()
    	{
-		_isSlding = true;
+		_isSliding = true;
 		
       	_rightFootDustCnt = 0;
       	_leftFootDustCnt = 0;

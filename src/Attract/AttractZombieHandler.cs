@@ -50,12 +50,12 @@ namespace Attract
             // renderer keeps a copy of the values when SetPropertyBlock is called.
             foreach (var zombie in Zombies)
             {
-                setApperance();
+                setAppearance();
                 zombie.Init(_hairPropertyBlock, _facePropertyBlock, _clothesPropertyBlock);
             }
         }
 
-        private void setApperance()
+        private void setAppearance()
         {
             _hairPropertyBlock.SetColor("_HairColour", HairColour.Evaluate(Random.value));
             _facePropertyBlock.SetFloat("_Frame", ZombieFaceTextureOffset);

@@ -357,7 +357,7 @@ namespace Baddies
             if(z != null)
             {
                 ZombieSpawned = true;
-                setApperance();
+                setAppearance();
                 float zPos = GameController.WorldHandler.LastSegment.position.z;
                 float xPos = 0;
                 Lane = 1;
@@ -382,7 +382,7 @@ namespace Baddies
         /// The property blocks are shared and overwritten on every spawn; Init is given them
         /// straight after, to apply this look.
         /// </summary>
-        private void setApperance()
+        private void setAppearance()
         {
              _hairPropertyBlock.SetColor("_HairColour", HairColour.Evaluate(Random.value));
              _facePropertyBlock.SetFloat("_Frame", ZombieFaceTextureOffset);

@@ -14,10 +14,10 @@ namespace Obstacles
             }
             else
             {
-               Baddies.ZombieSkinnedMesh person = other.GetComponentInParent<Baddies.ZombieSkinnedMesh>();
-               if (person != null)
+               Baddies.ZombieSkinnedMesh zombie = other.GetComponentInParent<Baddies.ZombieSkinnedMesh>();
+               if (zombie != null)
                {
-                   person.Stunned();   
+                   zombie.Stunned();   
                }
             }
         }
