@@ -8,15 +8,14 @@ public class ContinueCostCalculator : MonoBehaviour
     
     public int GetCost(int attempts)
     {
-        int min = MinCost;
         // Attempts above 10 cost the same as 10. For example, 3 attempts with MinCost 50 cost 110
         // plus CostCurve(0.3) × 1000.
         if (attempts > 10) attempts = 10;
-        int linCost = min + 20 * attempts;
+        int linCost = MinCost + 20 * attempts;
        
 
         // Convert attempts to a normalized value in the range [0, 1]
-        float normalizedX = (float)attempts / 10f;
+        float normalizedX = attempts / 10f;
 
         // Evaluate the curve at the normalized x value
         float y = CostCurve.Evaluate(normalizedX);

@@ -40,8 +40,7 @@ public class FPSCounter : MonoBehaviour {
 		{
 			// display without fractional digits (f0 format)
 			float fps = accum/frames;
-			string format = System.String.Format("{0:F0} FPS",fps);
-			FPSText.text = format;
+			FPSText.text = System.String.Format("{0:F0} FPS",fps);
 				
 			timeleft = updateInterval;
 			accum = 0.0F;

@@ -183,8 +183,7 @@ public class GameController : MonoBehaviour
         Player.Init();
         HUD.Init();
 
-        var savedMusicVolume = DataManager.Data.MusicVolume;
-        masterMixer.SetFloat("MusicVolume", linearToDecibel(savedMusicVolume));
+        masterMixer.SetFloat("MusicVolume", linearToDecibel(DataManager.Data.MusicVolume));
         masterMixer.SetFloat("SFXVolume", linearToDecibel(DataManager.Data.SFXVolume));
         masterMixer.SetFloat("VOVolume", linearToDecibel(DataManager.Data.VOVolume));
         // Music starts silent and fades up to full over 7 seconds; the mixer group holds the saved
@@ -553,11 +552,9 @@ public class GameController : MonoBehaviour
     /// </summary>
     float linearToDecibel(float linear)
     {
-        float dB;
         if (linear >= 0.1f)
-            dB = 20.0f * Mathf.Log10(linear);
+            return 20.0f * Mathf.Log10(linear);
         else
-            dB = -144.0f;
-        return dB;
+            return -144.0f;
     }
 }

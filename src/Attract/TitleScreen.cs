@@ -34,10 +34,9 @@ namespace Attract
         private void Start()
         {
             Coins.text = DataManager.Data.TotalCoins.ToString();
-            var v = DataManager.Data.MusicVolume;
             // The music group is set to the saved volume while the source itself fades from 0 up to
             // full over 7 s, so the volume is applied once.
-            masterMixer.SetFloat("MusicVolume", linearToDecibel(v));
+            masterMixer.SetFloat("MusicVolume", linearToDecibel(DataManager.Data.MusicVolume));
             masterMixer.SetFloat("SFXVolume", linearToDecibel(DataManager.Data.SFXVolume));
             masterMixer.SetFloat("VOVolume", linearToDecibel(DataManager.Data.VOVolume));
             Music.volume = 0f;

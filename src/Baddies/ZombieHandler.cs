@@ -129,7 +129,7 @@ namespace Baddies
             for (int i = 0; i != 4; i++)
             {
                 GameObject obj = Instantiate(KilledParticlesRef.gameObject);
-                obj.gameObject.SetActive(false);
+                obj.SetActive(false);
                 _killedParticlesPool[i] = obj.GetComponent<ParticleSystem>();
             }
             Destroy(KilledParticlesRef.gameObject);

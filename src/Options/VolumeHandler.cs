@@ -46,8 +46,7 @@ namespace Options
             }
 
             // Truncates, so a saved value just under a tenth shows one slot fewer.
-            float volumeFloat = _volumeFloat * 10;
-            _volume = (int)(volumeFloat);
+            _volume = (int)(_volumeFloat * 10);
 
             _filledSlots = new Image[10];
             int i = -1;

@@ -1,4 +1,3 @@
-using System;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine.SocialPlatforms;
@@ -85,9 +84,7 @@ namespace SocialData
             {
                 return;
             }
-            // ReportScore takes a long, and widening an int loses nothing.
-            Int64 intScore = (Int64)scoreToSubmit;
-            PlayGamesPlatform.Instance.ReportScore(intScore, _leaderboardID, this.OnSubmitScoreComplete);
+            PlayGamesPlatform.Instance.ReportScore(scoreToSubmit, _leaderboardID, this.OnSubmitScoreComplete);
         }
 
         void OnSubmitScoreComplete(bool success)
