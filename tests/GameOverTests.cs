@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.PlayerLoop;
 using Xunit;
 
-public class GameOverTests : JobTest
+public class GameOverTests : ScreenTest
 {
     static int Score => int.Parse(GameController.Instance.HUD.Score.text);
 

@@ -9,7 +9,7 @@ using UnityEngine.PlayerLoop;
 using Xunit;
 using Swipe = SwipeHandler.SwipeDirection;
 
-// The rules the jobs rest on, each driven through the objects the host's scenes make.
+// The rules the game rests on, each driven through the objects the host's scenes make.
 public class RuleTests : GameTest
 {
     static int Active<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Length;

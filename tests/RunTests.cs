@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.PlayerLoop;
 using Xunit;
 
-public class RunTests : JobTest
+public class RunTests : ScreenTest
 {
     static int Number(string text) => int.Parse(text);
 

@@ -9,8 +9,8 @@ using UnityEngine;
 using UnityEngine.PlayerLoop;
 using Xunit;
 
-// What the job tests share: the screen, the log, the prefs file and the track.
-public abstract class JobTest : GameTest
+// What the tests that play from the title screen share: the screen, the log, the prefs file and the track.
+public abstract class ScreenTest : GameTest
 {
     protected string Screen() => Run("screen");
 
@@ -68,7 +68,7 @@ public abstract class JobTest : GameTest
     }
 }
 
-public class TitleTests : JobTest
+public class TitleTests : ScreenTest
 {
     [Fact]
     public void TitleShowsSavedCoinsAndVolumesFadesTheMusicInAndShowsBannerBoardAndPosedZombies()
