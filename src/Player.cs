@@ -8,7 +8,7 @@ using DG.Tweening;
 /// </summary>
 public class Player : MonoBehaviour
 {
-	//INISIALISASI STATE AWAL
+	// Initial state
    public const int STILL = 0;
 	public enum State { Waiting, Running, Moving, KilledFallingOver, KilledHitObstacle, KilledByZombie, Nop };
    	public State CurrentState;

@@ -362,13 +362,13 @@ namespace Baddies
                 float xPos = 0;
                 Lane = 1;
                 // Lane odds are left 30%, middle 40%, right 30%.
-                float lane = Random.value;
-                if (lane < .3f)
+                float roll = Random.value;
+                if (roll < .3f)
                 {
                     xPos = -1;
                     Lane = 0;
                 }
-                else if (lane > .7f)
+                else if (roll > .7f)
                 {
                     xPos = 1;
                     Lane = 2;

@@ -123,10 +123,10 @@ namespace LevelHandler
 			{
 				if(s.gameObject.activeSelf)
 				{
-					Vector3 localPos = s.transform.position;
+					Vector3 pos = s.transform.position;
 					// Only a tile whose z is between 15 and 50 is used, which keeps explosions
 					// ahead of the player.
-					if (localPos.z > 15f && localPos.z < 50f)
+					if (pos.z > 15f && pos.z < 50f)
 					{
 						seg = s;
 						break;
@@ -153,17 +153,17 @@ namespace LevelHandler
 			{
 				if (s.gameObject.activeSelf)
 				{
-					Vector3 localPos = s.transform.position;
-					localPos.z -= distanceInc;
+					Vector3 pos = s.transform.position;
+					pos.z -= distanceInc;
 
-					if (localPos.z < -PositionGap)
+					if (pos.z < -PositionGap)
 					{
-						localPos.z += _visibleTiles * PositionGap;
-						LastSegment = newSegment(localPos);
+						pos.z += _visibleTiles * PositionGap;
+						LastSegment = newSegment(pos);
 						s.gameObject.SetActive(false);
 					}
 
-					s.transform.position = localPos;
+					s.transform.position = pos;
 				}
 			}
 

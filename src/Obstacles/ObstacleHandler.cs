@@ -256,15 +256,15 @@ namespace Obstacles
 			{
 				if (s.gameObject.activeSelf)
 				{
-					Vector3 localPos = s.transform.position;
-					localPos.z -= distanceInc;
+					Vector3 pos = s.transform.position;
+					pos.z -= distanceInc;
 
-					if (localPos.z < -_positionGap)
+					if (pos.z < -_positionGap)
 					{
 						// Example with a gap of 30 and four tiles: z of -31 becomes 89, just
 						// behind the farthest tile.
-						localPos.z += _visibleTiles * _positionGap;
-						newSegment(localPos);
+						pos.z += _visibleTiles * _positionGap;
+						newSegment(pos);
 
 						// Only the last recycled segment in a frame is passed to removeSegment,
 						// which runs after the loop so the list is not changed while it is being
@@ -274,7 +274,7 @@ namespace Obstacles
 						s.gameObject.SetActive(false);
 					}
 
-					s.transform.position = localPos;
+					s.transform.position = pos;
 				}
 			}
 
@@ -287,17 +287,17 @@ namespace Obstacles
 			{
 				if (s.gameObject.activeSelf)
 				{
-					Vector3 localPos = s.transform.position;
-					localPos.z -= distanceInc;
+					Vector3 pos = s.transform.position;
+					pos.z -= distanceInc;
 
-					if (localPos.z < -_positionGap)
+					if (pos.z < -_positionGap)
 					{
-						localPos.z += _visibleTiles * _positionGap;
-						newSegment(localPos);
+						pos.z += _visibleTiles * _positionGap;
+						newSegment(pos);
 						s.gameObject.SetActive(false);
 					}
 
-					s.transform.position = localPos;
+					s.transform.position = pos;
 				}
 			}
 
